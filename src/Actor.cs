@@ -54,7 +54,7 @@ namespace Cysavel
 
             // Every file in Content\Anim is listed, but only the .txt files become animations, so
             // non-text files there are skipped.
-            String[] animFiles = Directory.GetFiles("Content\\Anim");
+            String[] animFiles = Directory.GetFiles(Path.Combine("Content", "Anim"));
             AELogger.Log("loading " + animFiles.Length + " anim txt files ");
             animNameList = new List<string>(animFiles.Length);
             animList = new List<List<AnimFrame>>();
@@ -117,7 +117,7 @@ namespace Cysavel
                     fileStream.Close();
                     // The animation name keeps the full relative path without ".txt", lower-cased,
                     // so lookups through GetAnimFromName must pass that same form.
-                    animNameList.Add(animFiles[i].Substring(0, animFiles[i].Length - 4).ToLower());
+                    animNameList.Add(animFiles[i].Substring(0, animFiles[i].Length - 4).Replace('/', '\\').ToLower());
                     // Names and frame lists are added together, so the same index selects the name
                     // and its frames.
                     animList.Add(currentAnimList);

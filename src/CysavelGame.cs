@@ -13,6 +13,7 @@ namespace Cysavel
     public class CysavelGame : Game
     {
         public const int BackBufferWidth = 1280; public const int BackBufferHeight = 720;
+        public const int c_cellW = QuadrantMap.c_tileW; public const int c_cellH = QuadrantMap.c_tileH;
 
         public static bool bDrawDebug = false;
 
@@ -73,7 +74,7 @@ namespace Cysavel
             spriteBatch = new SpriteBatch(GraphicsDevice);
             font = Content.Load<SpriteFont>("Font\\TestFont");
 
-            String[] animFiles =  Directory.GetFiles("Content\\Sprites");
+            String[] animFiles =  Directory.GetFiles(Path.Combine("Content", "Sprites"));
             textureNameList = new List<String>(animFiles.Length);
             textureList = new List<Texture2D>(animFiles.Length);
 
@@ -91,7 +92,7 @@ namespace Cysavel
                     AELogger.Log("loading " + animFiles[i]);
                     // The lower-cased name is the key that animation files match against, and its
                     // index in this list is the texture index.
-                    textureNameList.Add(animFiles[i].ToLower());
+                    textureNameList.Add(animFiles[i].Replace('/', '\\').ToLower());
                     textureList.Add(Content.Load<Texture2D>(animFiles[i]));
                 }
             }
@@ -164,6 +165,7 @@ namespace Cysavel
                     );
             }
             spriteBatch.End();
+            Actor.primitiveBatch.Flush();
 
             base.Draw(gameTime);
         }

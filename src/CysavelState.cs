@@ -152,6 +152,7 @@ namespace Cysavel
         public static List<string> FileToStrings(string Filename)
         {
             AELogger.Log("loading " + Filename,true,false);
+            Filename = Filename.Replace('\\', System.IO.Path.DirectorySeparatorChar);
             List<string> ret = new List<string>();
 
             ret = new List<string>();

@@ -176,7 +176,7 @@ namespace Cysavel
                 CutFromRegion(qx, qy, qw, qh, currentQuad);
                 pQuadsSincePillar = 0;
             }
-            else if (rnd.Next(pQuadsSinceFilled) > c_quadMore)
+            else if (rnd.Next(pQuadsSinceMore) > c_quadMore)
             {
                 GenerateRegion(qx, qy, qw, qh, 0.8);
                 OutlineRegion(qx, qy, qw - 1, qh - 1);
