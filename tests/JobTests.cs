@@ -13,19 +13,6 @@ namespace Cysavel.Tests
     /// <summary>One test a job of shared/JOBS.md, each driving the real game's states.</summary>
     public class JobTests
     {
-        static QuadrantMap.eTileTypes Tile(Vector2 pixel)
-        {
-            return CysavelState.map.map[(int)pixel.X / QuadrantMap.c_tileW, (int)pixel.Y / QuadrantMap.c_tileH];
-        }
-
-        static void ClearAround(Vector2 pixel, int radius)
-        {
-            int cx = (int)pixel.X / 32, cy = (int)pixel.Y / 32;
-            for (int x = Math.Max(0, cx - radius); x <= Math.Min(39, cx + radius); x++)
-                for (int y = Math.Max(0, cy - radius); y <= Math.Min(19, cy + radius); y++)
-                    CysavelState.map.map[x, y] = QuadrantMap.eTileTypes.CLEAR;
-        }
-
         [Fact]
         public void J1_StartLoadsEverythingAndShowsTheMenu()
         {
@@ -107,7 +94,7 @@ namespace Cysavel.Tests
             {
                 StartRound();
                 PlayerPawn player = CysavelState.player;
-                ClearAround(player.Position, 3);
+                ClearAround(player.Position, 6);
                 Press(Keys.D);
                 Step(0.25);
                 Assert.InRange(player.Position.X, 326 + 40, 326 + 50);
@@ -141,7 +128,7 @@ namespace Cysavel.Tests
             {
                 StartRound();
                 PlayerPawn player = CysavelState.player;
-                ClearAround(player.Position, 4);
+                ClearAround(player.Position, 5);
                 Press(Keys.Z);
                 Step(1.0 / 60.0);
                 OnionProj onion = (OnionProj)player.onions.Single(o => o.bActive);
@@ -158,11 +145,12 @@ namespace Cysavel.Tests
                 donut.trackingGravity = 0;
                 donut.Velocity = Vector2.Zero;
                 donut.Position = player.Position + new Vector2(0, 70);
+                donut.Health = 1000;
                 player.Health = 50;
                 int score = CysavelState.score;
                 Press(Keys.Z);
                 Step(0.25);
-                Assert.True(donut.Health < 100);
+                Assert.InRange(donut.Health, 1000 - 169, 1000 - 49);
                 Assert.True(donut.Velocity.Y > 0, "knockback");
                 Assert.InRange(player.Health, 51, 51.5);
                 Assert.Equal(score + 1, CysavelState.score);
@@ -198,6 +186,7 @@ namespace Cysavel.Tests
                 Assert.True(donut.Velocity.X < 0, "pulled toward the player");
 
                 // The play area's edge bounces it back.
+                ClearAround(new Vector2(5, 100), 2);
                 donut.Position = new Vector2(5, 100);
                 donut.Velocity = new Vector2(-50, 0);
                 Step(2.0 / 60.0);

@@ -83,6 +83,15 @@ namespace Cysavel.Tests
             return (CysavelState)CysavelGame.currentState;
         }
 
+        /// <summary>Makes the tiles within radius of a pixel plain floor.</summary>
+        public static void ClearAround(Vector2 pixel, int radius)
+        {
+            int cx = (int)pixel.X / QuadrantMap.c_tileW, cy = (int)pixel.Y / QuadrantMap.c_tileH;
+            for (int x = Math.Max(0, cx - radius); x <= Math.Min(39, cx + radius); x++)
+                for (int y = Math.Max(0, cy - radius); y <= Math.Min(19, cy + radius); y++)
+                    CysavelState.map.map[x, y] = QuadrantMap.eTileTypes.CLEAR;
+        }
+
         /// <summary>Draws one frame through the game's own Draw and reads the back buffer.</summary>
         public static Color[] Frame()
         {
