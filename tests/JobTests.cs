@@ -107,7 +107,7 @@ namespace Cysavel.Tests
                 Assert.True(player.bFlipSprite);
                 Assert.Equal(PlayerPawn.animWalking_R, player.currentAnim);
 
-                // A wall column one tile right of the player stops it.
+                // A wall column two tiles right of the player stops it.
                 int wallX = (int)player.Position.X / 32 + 2;
                 for (int y = 0; y < 10; y++) CysavelState.map.map[wallX, y] = QuadrantMap.eTileTypes.BLOCKED;
                 Press(Keys.NumPad6);
