@@ -72,7 +72,7 @@ namespace Cysavel
                     if (!System.IO.File.Exists(animFiles[i]))
                         throw new Exception("No file found. " + animFiles[i]);
 
-                    StreamReader fileStream = System.IO.File.OpenText(animFiles[i]);
+                    using StreamReader fileStream = System.IO.File.OpenText(animFiles[i]);
                     String fileLine = fileStream.ReadLine();
                     while (fileLine != null)
                     {

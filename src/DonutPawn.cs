@@ -108,7 +108,7 @@ namespace Cysavel
                 {
                     Velocity.Y -= (trackingGravity *(float)gameTime.ElapsedGameTime.TotalSeconds) / (float)Math.Pow( Math.Max( minGravDist, Position.Y - CysavelState.player.Position.Y ), 2 );
                 }
-            } else
+            } else if( Collided != eCollisionEdge.None )
             {
                 // Any collision edge other than Top or Bottom reflects X.
                 if( Collided == eCollisionEdge.Top || Collided == eCollisionEdge.Bottom )

@@ -167,6 +167,12 @@ namespace Cysavel.Tests
                 Assert.True(donut.bDied);
                 Assert.Equal(score + 20, CysavelState.score);
                 Assert.Contains(CysavelState.currentFlavorString, CysavelState.stringsKill);
+
+                // Away from any edge, the dying donut drifts on; it does not turn back every frame.
+                float x = donut.Position.X;
+                donut.Velocity.X = 60;
+                Step(0.1);
+                Assert.True(donut.bDied && donut.Position.X - x > 4, "a dying donut drifts");
             });
         }
 

@@ -182,6 +182,8 @@ namespace Cysavel.Tests
                 {
                     Assert.ThrowsAny<Exception>(() => Actor.LoadContent());
                     Assert.Contains("missing sprite! sprites\\nosuchsprite", AELogger.lines);
+                    // The failed load leaves the file closed: it can be opened alone.
+                    new FileStream(bad, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
                 }
                 finally
                 {
