@@ -74,26 +74,26 @@ namespace Cysavel
             spriteBatch = new SpriteBatch(GraphicsDevice);
             font = Content.Load<SpriteFont>("Font\\TestFont");
 
-            String[] animFiles =  Directory.GetFiles(Path.Combine("Content", "Sprites"));
-            textureNameList = new List<String>(animFiles.Length);
-            textureList = new List<Texture2D>(animFiles.Length);
+            String[] spriteFiles =  Directory.GetFiles(Path.Combine("Content", "Sprites"));
+            textureNameList = new List<String>(spriteFiles.Length);
+            textureList = new List<Texture2D>(spriteFiles.Length);
 
 
-            for (int i = 0; i < animFiles.Length; i++)
+            for (int i = 0; i < spriteFiles.Length; i++)
             {
-                if (animFiles[i].EndsWith(".xnb"))
+                if (spriteFiles[i].EndsWith(".xnb"))
                 {
                     // This drops the "Content\" prefix, which is 8 characters, so the path is
                     // relative to Content.RootDirectory.
-                    animFiles[i] = animFiles[i].Substring(8);
+                    spriteFiles[i] = spriteFiles[i].Substring(8);
                     // This removes ".xnb" to give the asset name, for example
                     // "Content\Sprites\a.xnb" becomes "Sprites\a".
-                    animFiles[i] = animFiles[i].Substring(0, animFiles[i].Length - 4);
-                    AELogger.Log("loading " + animFiles[i]);
+                    spriteFiles[i] = spriteFiles[i].Substring(0, spriteFiles[i].Length - 4);
+                    AELogger.Log("loading " + spriteFiles[i]);
                     // The lower-cased name is the key that animation files match against, and its
                     // index in this list is the texture index.
-                    textureNameList.Add(animFiles[i].Replace('/', '\\').ToLower());
-                    textureList.Add(Content.Load<Texture2D>(animFiles[i]));
+                    textureNameList.Add(spriteFiles[i].Replace('/', '\\').ToLower());
+                    textureList.Add(Content.Load<Texture2D>(spriteFiles[i]));
                 }
             }
 
