@@ -65,9 +65,6 @@ namespace Cysavel
                 {
                     AELogger.Log("loading " + animFiles[i]);
                     List<AnimFrame> currentAnimList = new List<AnimFrame>();
-                    List<String> splitStrings = new List<string>();
-
-                    splitStrings = new List<string>();
 
                     if (!System.IO.File.Exists(animFiles[i]))
                         throw new Exception("No file found. " + animFiles[i]);
@@ -207,7 +204,7 @@ namespace Cysavel
                 CysavelGame.spriteBatch.Draw
                (
                    CysavelGame.textureList[(animList[currentAnim])[currentFrame].textureIndex],
-                   Position - new Vector2((float)CysavelGame.textureList[(animList[currentAnim])[currentFrame].textureIndex].Width, (float)CysavelGame.textureList[(animList[currentAnim])[currentFrame].textureIndex].Height),
+                   Position - new Vector2(CysavelGame.textureList[(animList[currentAnim])[currentFrame].textureIndex].Width, CysavelGame.textureList[(animList[currentAnim])[currentFrame].textureIndex].Height),
                    CysavelGame.textureList[(animList[currentAnim])[currentFrame].textureIndex].Bounds,
                    drawColor,
                    0,

@@ -23,8 +23,8 @@ namespace Cysavel
         /// <summary>
         /// Play area size is 40 by 20 cells, matching the QuadrantMap built in the constructor.
         /// </summary>
-        public const float c_playW = (float)(40 * CysavelGame.c_cellW);
-        public const float c_playH = (float)(20 * CysavelGame.c_cellH);
+        public const float c_playW = 40 * CysavelGame.c_cellW;
+        public const float c_playH = 20 * CysavelGame.c_cellH;
         public static Random randomGenerator;
         public static List<Actor> enemyList;
 
@@ -92,8 +92,7 @@ namespace Cysavel
             timeRemQuad = c_timeToGenerate;
             player.Initialize();
 
-            int elist_c = enemyList.Count;
-            for (int i = 0; i < elist_c; i++)
+            for (int i = 0; i < enemyList.Count; i++)
             {
                 enemyList[i].Initialize();
                 // Only the first five enemies (indices 0 to 4) start active, each pushed to at
@@ -101,8 +100,8 @@ namespace Cysavel
                 if (i > 4) enemyList[i].bActive = false; //turn 'em off
                 else
                 {
-                    enemyList[i].Position.X = (float)Math.Max(player.Position.X + 80f, enemyList[i].Position.X);
-                    enemyList[i].Position.Y = (float)Math.Max(player.Position.Y + 80f, enemyList[i].Position.Y);
+                    enemyList[i].Position.X = Math.Max(player.Position.X + 80f, enemyList[i].Position.X);
+                    enemyList[i].Position.Y = Math.Max(player.Position.Y + 80f, enemyList[i].Position.Y);
                 }
             }
 
@@ -155,8 +154,6 @@ namespace Cysavel
             Filename = Filename.Replace('\\', System.IO.Path.DirectorySeparatorChar);
             List<string> ret = new List<string>();
 
-            ret = new List<string>();
-
             String line;
 
             if (System.IO.File.Exists(Filename) == false)
@@ -184,8 +181,7 @@ namespace Cysavel
 
             player.Update(gameTime);
 
-            int elist_c = enemyList.Count;
-            for (int i = 0; i < elist_c; i++)
+            for (int i = 0; i < enemyList.Count; i++)
             {
                 if (enemyList[i].bActive == true) { enemyList[i].Update(gameTime); }
             }
@@ -231,7 +227,7 @@ namespace Cysavel
 
                 // UR and BR take the right half, BR and BL the bottom half; with a 40x20 map each
                 // region is 20x10 cells.
-                regionx = 0; regiony = 0;   if(currentQuad == eQuad.UR || currentQuad == eQuad.BR){regionx = regionw;}
+                if(currentQuad == eQuad.UR || currentQuad == eQuad.BR){regionx = regionw;}
                 if(currentQuad == eQuad.BR || currentQuad == eQuad.BL){regiony = regionh;}
                 map.FireRegion(regionx, regiony, regionw, regionh);
 
@@ -255,15 +251,15 @@ namespace Cysavel
                 DonutPawn donut = (DonutPawn)GetInactive(enemyList);
                 if (donut != null)
                 {
-                    donut.Position.X = (float)(randomGenerator.Next(w)) + (x * CysavelGame.c_cellW);
-                    donut.Position.Y = (float)(randomGenerator.Next(h)) + (y * CysavelGame.c_cellH);
+                    donut.Position.X = randomGenerator.Next(w) + (x * CysavelGame.c_cellW);
+                    donut.Position.Y = randomGenerator.Next(h) + (y * CysavelGame.c_cellH);
                     Vector2 fix = map.CheckCollision(donut);
 
                     // One random retry; if that position also collides, the enemy goes to the
                     // centre of the w by h area without checking again.
                     if (fix.X != 0.00f || fix.Y != 0.00f){
-                        donut.Position.X = (float)(randomGenerator.Next(w)) + (x * CysavelGame.c_cellW);
-                        donut.Position.Y = (float)(randomGenerator.Next(h)) + (y * CysavelGame.c_cellH);
+                        donut.Position.X = randomGenerator.Next(w) + (x * CysavelGame.c_cellW);
+                        donut.Position.Y = randomGenerator.Next(h) + (y * CysavelGame.c_cellH);
                     fix = map.CheckCollision(donut);
 
                     if (fix.X != 0.00f || fix.Y != 0.00f){
@@ -284,8 +280,7 @@ namespace Cysavel
         {
             map.Draw(gameTime);
 
-            int elist_c = enemyList.Count;
-            for (int i = 0; i < elist_c; i++)
+            for (int i = 0; i < enemyList.Count; i++)
             {
                 if (enemyList[i].bActive == true) { enemyList[i].Draw(gameTime); }
             }

@@ -52,8 +52,7 @@ namespace Cysavel
             if (!bDied) {
                 // Every entry in enemyList is cast to DonutPawn, so any other enemy type there
                 // would throw.
-                int max = CysavelState.enemyList.Count;
-                for (int i = 0; i < max; ++i) {
+                for (int i = 0; i < CysavelState.enemyList.Count; ++i) {
                     DonutPawn enemy = (DonutPawn)CysavelState.enemyList[i];
                     // An onion hits at most one enemy and then stops checking, because Death sets
                     // bDied.

@@ -166,8 +166,8 @@ namespace Cysavel
             Pushbox.Height = 24;
             // Hurtbox is a c_numOnions-wide square centred on the pawn: 30 gives (-15, -15, 30,
             // 30).
-            Hurtbox.X = -(int)(PlayerPawn.c_numOnions / 2);
-            Hurtbox.Y = -(int)(PlayerPawn.c_numOnions / 2);
+            Hurtbox.X = -(PlayerPawn.c_numOnions / 2);
+            Hurtbox.Y = -(PlayerPawn.c_numOnions / 2);
             Hurtbox.Width = PlayerPawn.c_numOnions;
             Hurtbox.Height = PlayerPawn.c_numOnions;
 
@@ -455,14 +455,14 @@ namespace Cysavel
                 // Pushback is along each axis away from the instigator. An axis where the
                 // positions are equal keeps its current velocity.
                 if (Position.X < instigator.Position.X) {
-                    Velocity.X = -(int)c_pushbackVelocity;
+                    Velocity.X = -c_pushbackVelocity;
                 } else if (Position.X > instigator.Position.X) {
-                    Velocity.X = (int)c_pushbackVelocity;
+                    Velocity.X = c_pushbackVelocity;
                 }
                 if (Position.Y < instigator.Position.Y) {
-                    Velocity.Y = -(int)c_pushbackVelocity;
+                    Velocity.Y = -c_pushbackVelocity;
                 } else if (Position.Y > instigator.Position.Y) {
-                    Velocity.Y = (int)c_pushbackVelocity;
+                    Velocity.Y = c_pushbackVelocity;
                 }
                 // Death needs Health strictly below 0. Landing on exactly 0 leaves the player
                 // alive.

@@ -437,11 +437,11 @@ namespace Cysavel
                     return floorDTex;
                 case eTileTypes.FIRE:
                     if (CysavelState.timeQuad < 1.5)
-                        return fireTex[(int)((double)fireCount * CysavelState.timeQuad / 1.5)];
+                        return fireTex[(int)(fireCount * CysavelState.timeQuad / 1.5)];
                     return fireTex[fireCount-1];
                 case eTileTypes.FIRE2:
                     if (CysavelState.timeQuad < 1.5)
-                        return fireBTex[(int)((double)fireBCount * CysavelState.timeQuad / 1.5)];
+                        return fireBTex[(int)(fireBCount * CysavelState.timeQuad / 1.5)];
                     return fireBTex[fireBCount - 1];
             }
             return floorTex;
@@ -456,8 +456,8 @@ namespace Cysavel
 
                     // Source is the whole texture, drawn at scale 2 on layer depth 0.3.
                     CysavelGame.spriteBatch.Draw(CysavelGame.textureList[GetTex(map[ix, iy])],
-                                                new Vector2((int)(c_tileW* ix) , (int)(c_tileH * iy)),
-                                                new Rectangle?(CysavelGame.textureList[GetTex(map[ix, iy])].Bounds),
+                                                new Vector2(c_tileW* ix , c_tileH * iy),
+                                                CysavelGame.textureList[GetTex(map[ix, iy])].Bounds,
                                                 Color.White, 0f, new Vector2(0f, 0f), 2, SpriteEffects.None, 0.3f);
                 }
             }
@@ -503,8 +503,7 @@ namespace Cysavel
                         Rectangle tsquare = new Rectangle(ix * QuadrantMap.c_tileW, iy * QuadrantMap.c_tileH, QuadrantMap.c_tileW, QuadrantMap.c_tileH);
                         if (cpBox.Intersects(tsquare))
                         {
-                            Vector2 correct = Actor.GetIntersectionDepth(tsquare, cpBox);
-                            return correct;
+                            return Actor.GetIntersectionDepth(tsquare, cpBox);
                         }
                     }
                 }
