@@ -13,7 +13,7 @@ namespace Cysavel
             // bounds are exclusive, so a click on x or y equal to 0 does not count.
             if( CysavelGame.mouseState.LeftButton == ButtonState.Pressed &&
                 CysavelGame.mouseState.X > 0 && CysavelGame.mouseState.Y > 0 && 
-                CysavelGame.mouseState.X < 1280 && CysavelGame.mouseState.Y < 720 && 
+                CysavelGame.mouseState.X < CysavelGame.BackBufferWidth && CysavelGame.mouseState.Y < CysavelGame.BackBufferHeight && 
                 CysavelGame.instance.IsActive ||
                 CysavelGame.kbState.IsKeyDown(Keys.NumPad1) ||
                 CysavelGame.kbState.IsKeyDown(Keys.Z) ||

@@ -64,10 +64,10 @@ namespace Cysavel
                 Collided = eCollisionEdge.Left;
                 Position.X = -Pushbox.X;
             }
-            else if (Position.X > 1280-Pushbox.X - Pushbox.Width)
+            else if (Position.X > CysavelState.c_playW-Pushbox.X - Pushbox.Width)
             {
                 Collided = eCollisionEdge.Right;
-                Position.X = 1280 - Pushbox.X - Pushbox.Width;
+                Position.X = CysavelState.c_playW - Pushbox.X - Pushbox.Width;
             }
 
             // Vertical clamping is done separately from horizontal, so in a corner only the
@@ -77,10 +77,10 @@ namespace Cysavel
                 Collided = eCollisionEdge.Top;
                 Position.Y = -Pushbox.Y;
             }
-            else if (Position.Y > 640 - Pushbox.Y - Pushbox.Height)
+            else if (Position.Y > CysavelState.c_playH - Pushbox.Y - Pushbox.Height)
             {
                 Collided = eCollisionEdge.Bottom;
-                Position.Y = 640 - Pushbox.Y - Pushbox.Height;
+                Position.Y = CysavelState.c_playH - Pushbox.Y - Pushbox.Height;
             }
         }
 

@@ -473,12 +473,12 @@ namespace Cysavel
             // the last column and row. Example: X 70, Width 20 gives columns 2 to 3. Only the
             // upper end is clamped to the map.
             Rectangle collisionBox = cpawn.RelativeRect(cpawn.Pushbox);
-            collisionBox.X /= 32;
-            collisionBox.Width /= 32;
+            collisionBox.X /= c_tileW;
+            collisionBox.Width /= c_tileW;
             collisionBox.Width += (collisionBox.X + 1);
             collisionBox.Width = Math.Min(collisionBox.Width, width - 1);
-            collisionBox.Y /= 32;
-            collisionBox.Height /= 32;
+            collisionBox.Y /= c_tileH;
+            collisionBox.Height /= c_tileH;
             collisionBox.Height += (collisionBox.Y + 1);
             collisionBox.Height = Math.Min(collisionBox.Height, height - 1);
             Rectangle cpBox = cpawn.RelativeRect(cpawn.Pushbox);
