@@ -7,7 +7,7 @@ using static Cysavel.Tests.TestGame;
 
 namespace Cysavel.Tests
 {
-    /// <summary>The rules, branches and error paths that the jobs rest on.</summary>
+    /// <summary>The rules, branches and error paths that play rests on.</summary>
     public class RuleTests
     {
         [Fact]

@@ -10,11 +10,11 @@ using static Cysavel.Tests.TestGame;
 
 namespace Cysavel.Tests
 {
-    /// <summary>One test a job of shared/JOBS.md, each driving the real game's states.</summary>
-    public class JobTests
+    /// <summary>One test for each thing the player does, each driving the real game's states.</summary>
+    public class PlayTests
     {
         [Fact]
-        public void J1_StartLoadsEverythingAndShowsTheMenu()
+        public void StartLoadsEverythingAndShowsTheMenu()
         {
             Run(() =>
             {
@@ -38,7 +38,7 @@ namespace Cysavel.Tests
         }
 
         [Fact]
-        public void J2_FireStartsAFreshRoundAndEscapeExits()
+        public void FireStartsAFreshRoundAndEscapeExits()
         {
             Run(() =>
             {
@@ -61,7 +61,7 @@ namespace Cysavel.Tests
         }
 
         [Fact]
-        public void J3_RoundStartBuildsMapPlayerDonutsAndHud()
+        public void RoundStartBuildsMapPlayerDonutsAndHud()
         {
             Run(() =>
             {
@@ -88,7 +88,7 @@ namespace Cysavel.Tests
         }
 
         [Fact]
-        public void J4_KeysMoveAndTurnThePlayerUntilAWallStopsIt()
+        public void KeysMoveAndTurnThePlayerUntilAWallStopsIt()
         {
             Run(() =>
             {
@@ -122,7 +122,7 @@ namespace Cysavel.Tests
         }
 
         [Fact]
-        public void J5_HoldingFireThrowsOnionsThatHitDonuts()
+        public void HoldingFireThrowsOnionsThatHitDonuts()
         {
             Run(() =>
             {
@@ -177,7 +177,7 @@ namespace Cysavel.Tests
         }
 
         [Fact]
-        public void J6_DonutsChaseBounceAndHurtThePlayer()
+        public void DonutsChaseBounceAndHurtThePlayer()
         {
             Run(() =>
             {
@@ -219,7 +219,7 @@ namespace Cysavel.Tests
         }
 
         [Fact]
-        public void J7_EveryFourSecondsTheFireMovesOn()
+        public void EveryFourSecondsTheFireMovesOn()
         {
             Run(() =>
             {
@@ -246,7 +246,7 @@ namespace Cysavel.Tests
         }
 
         [Fact]
-        public void J8_DeathEndsTheRoundAndEGoesBackToTheMenu()
+        public void DeathEndsTheRoundAndEGoesBackToTheMenu()
         {
             Run(() =>
             {
@@ -282,7 +282,7 @@ namespace Cysavel.Tests
         }
 
         [Fact]
-        public void J9_EscapeExitsAndTheProgramWritesItsLog()
+        public void EscapeExitsAndTheProgramWritesItsLog()
         {
             Run(() =>
             {
@@ -308,7 +308,7 @@ namespace Cysavel.Tests
         }
 
         [Fact]
-        public void J10_DebugViewDrawsLinesAndItsKeysWork()
+        public void DebugViewDrawsLinesAndItsKeysWork()
         {
             Run(() =>
             {
